@@ -11,10 +11,9 @@ public class Billboard : MonoBehaviour
     private void LateUpdate() {
         Vector3 targetPos = mainCamera.transform.position;
         Vector3 startPos = transform.position;
-        // Copying the billboard's own x and z into the camera position keeps the look direction
-        // level, so the object turns only around its vertical axis.
-        targetPos.x = startPos.x;
-        targetPos.z = startPos.z;
+        // Copying the billboard's own y into the camera position keeps the look direction level,
+        // so the object turns only around its vertical axis.
+        targetPos.y = startPos.y;
 
         transform.LookAt(targetPos);
     }

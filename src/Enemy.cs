@@ -42,13 +42,11 @@ public class Enemy : MonoBehaviour
     public void SlowDown(float amount) {
         tickCounter = 0;
         slowDown = amount;
-        // The slowdown multiplies speed by the amount, but the recovery adds that amount back
-        // instead of dividing, e.g. 2 × 0.5 = 1, then 1 + 0.5 = 1.5.
         speed *= slowDown;
     }
 
     void RegainSpeedToTheAmountThisUsedToBeBeforeItGotSlowedDown() {
-        speed += slowDown;
+        speed /= slowDown;
         slowDown = 0f;
     }
 

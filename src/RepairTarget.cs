@@ -1,0 +1,5 @@
+public enum RepairTarget
+{
+    INTEGRITY,
+    SPEED
+}

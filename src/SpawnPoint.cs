@@ -1,0 +1,6 @@
+/// <summary>
+/// A path whose first point is where a wave's enemies appear.
+/// </summary>
+public class SpawnPoint : Path
+{
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class SubWaveData
+{
+    public EnemyData enemyData;
+    public int amount;
+}
