@@ -80,7 +80,6 @@ public static class Scene
         WaveManager waves = Make("WaveManager", root).AddComponent<WaveManager>();
         waves.wavePrefab = Make("Wave", prefabs);
         waves.wavePrefab.AddComponent<Wave>();
-        waves.enemyPrefab = crawler.enemyPrefab;
         waves.spawnPoints = new List<GameObject> { SpawnPoint("SpawnA", -15f, 3f), SpawnPoint("SpawnB", 15f, -3f) };
         waves.waves = new List<WaveData>
         {
@@ -94,7 +93,8 @@ public static class Scene
         TowerCardData laser = Tower("Laser", "Hits hard at a short range.", 6, 4f, 0f);
         RepairCardData kit = Repair("Repair Kit", RepairTarget.INTEGRITY, 0, 2), patch = Repair("Patch", RepairTarget.INTEGRITY, 3, 1);
         RepairCardData oil = Repair("Oil Can", RepairTarget.SPEED, 1, 1);
-        CardData light = Card("Lure Light", "Put it in the light slot, then place the light on the board.", true);
+        CardData light = Card<CardData>("Lure Light", "Put it in the light slot, then place the light on the board.");
+        light.special = true;
         cards.initialCards = new List<CardData>
         {
             cannon, frost, kit, light, oil, cannon, light, laser, light, kit,
@@ -323,13 +323,6 @@ public static class Scene
         data.repairTarget = target;
         data.amount = amount;
         data.cost = cost;
-        return data;
-    }
-
-    static CardData Card(string name, string description, bool special) 
-    {
-        CardData data = Card<CardData>(name, description);
-        data.special = special;
         return data;
     }
 
