@@ -185,7 +185,8 @@ public static class Scene
             + (LightSlot.Instance.isLightSelectable ? "; light ready: click a board slot" : ""));
         GameManager game = GameManager.Instance;
         lines.Add($"HP {game.playerHP}, wave {WaveManager.Instance.waveCounter}, enemies dead {game.enemiesDead}, alive: "
-            + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Enemy>().Select(enemy => $"{enemy.gameObject.name} {enemy.health}")));
+            + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Enemy>().Select(enemy => $"{enemy.gameObject.name} {enemy.health}"
+                + $" (bar {enemy.healthBar.fillAmount:0%}, turned {enemy.healthBar.transform.parent.rotation.eulerAngles.y:0}°)")));
         lines.Add("Towers: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Tower>().Select(tower => $"{tower.gameObject.name} at {tower.transform.position}")));
         if (game.deathParticles.isPlaying)
         {

@@ -170,14 +170,24 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) => Frame.StartCoroutine(this, routine);
     }
 
-    // Positions are world positions: children need not follow their parent.
     public class Transform : Component
     {
         internal List<Transform> children = new List<Transform>();
         Transform parentTransform;
-        public Vector3 position;
+        Vector3 worldPosition;
         public Quaternion rotation;
         public Vector3 localScale = new Vector3(1f, 1f, 1f);
+
+        // The position in the world; the children move with it.
+        public Vector3 position
+        {
+            get => worldPosition;
+            set
+            {
+                Vector3 move = value - worldPosition;
+                foreach (GameObject obj in Tree()) obj.transform.worldPosition += move;
+            }
+        }
 
         public Transform parent
         {
