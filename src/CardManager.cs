@@ -104,13 +104,13 @@ public class CardManager : MonoBehaviour
 
     public void Shuffle()
     {
-        // Each position is swapped with any random index, including ones already visited; a fresh
-        // System.Random is made on each call.
+        // Each position is swapped with a random index from itself to the end, so every order is
+        // equally likely; a fresh System.Random is made on each call.
         List<CardData> cardDatas = deck.ToList();
         System.Random random = new System.Random();
         for (int i = 0; i < cardDatas.Count; i++)
         {
-            int randomIndex = random.Next(cardDatas.Count);
+            int randomIndex = random.Next(i, cardDatas.Count);
             (cardDatas[i], cardDatas[randomIndex]) = (cardDatas[randomIndex], cardDatas[i]);
         }
         Queue<CardData> cards = new Queue<CardData>();

@@ -238,10 +238,11 @@ public class TutorialManager : MonoBehaviour
     public void EndTutorial()
     {
         SoundManager.Instance.FadeMusicIn();
+        // Blocks any further click, since the last text has already been shown. It runs before
+        // tutorialUI is hidden, while its Image can still be found.
+        DisableProgress();
         tutorialUI.SetActive(false);
         GameManager.Instance.StartGame();
-        // Blocks any further click, since the last text has already been shown.
-        DisableProgress();
     }
     
     /// <summary>

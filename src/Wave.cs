@@ -11,6 +11,7 @@ public class Wave : MonoBehaviour
     private EnemyData enemyData;
     private Transform spawnPos;
     private SpawnPoint spawnPoint;
+    private int waveIndex;
 
     void Start()
     {
@@ -24,12 +25,13 @@ public class Wave : MonoBehaviour
     {
         this.enemyData = enemyData;
         this.limit = limit;
+        waveIndex = WaveManager.Instance.waveCounter;
     }
 
     private void SpawnEnemy()
     {
-        // Once limit is reached, the next tick starts the following sub-wave and destroys this
-        // one. A limit of 0 ends the wave on its first tick.
+        // Once limit is reached, the next tick starts the following sub-wave of this wave, unless a
+        // newer wave has begun, and destroys this one. A limit of 0 ends the wave on its first tick.
         if (amount >= limit)
         {
             EndWave();
@@ -48,7 +50,10 @@ public class Wave : MonoBehaviour
 
     private void EndWave()
     {
-        WaveManager.Instance.ContinueWave();
+        if (waveIndex == WaveManager.Instance.waveCounter)
+        {
+            WaveManager.Instance.ContinueWave();
+        }
         Destroy(gameObject);
     }
 

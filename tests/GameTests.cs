@@ -243,6 +243,17 @@ public class GameTests : System.IDisposable
     }
 
     [Fact]
+    public void Waves_AnEarlierWavesSubWaveEnding_DoesNotStartTheNextSubWaveOfTheNewOne()
+    {
+        WaveManager waves = WaveManager.Instance;
+        waves.waveCounter = 2;
+        waves.CreateWave(true);
+        waves.CreateWave(true);
+        Run("wait 4.6");
+        Assert.Equal(1, waves.subWaveCounter);
+    }
+
+    [Fact]
     public void PathEnd_HurtsThePlayer_AndZeroHpIsGameOver()
     {
         GameManager game = GameManager.Instance;
