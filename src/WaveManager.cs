@@ -88,17 +88,17 @@ public class WaveManager : MonoBehaviour
         {
             return;
         }
-        var tmp = Instantiate(wavePrefab, transform);
+        var wave = Instantiate(wavePrefab, transform);
         var subWaveData = waves[waveCounter].subWaves[subWaveCounter];
-        tmp.GetComponent<Wave>().FillData(subWaveData.enemyData, subWaveData.amount);
+        wave.GetComponent<Wave>().FillData(subWaveData.enemyData, subWaveData.amount);
         subWaveCounter += 1;
     }
 
     public GameObject GetRandomSpawnPoint()
     {
-        var rnd = new System.Random();
+        var random = new System.Random();
         // An empty spawnPoints list makes the indexing throw.
-        var random = rnd.Next(spawnPoints.Count);
-        return spawnPoints[random];
+        var randomIndex = random.Next(spawnPoints.Count);
+        return spawnPoints[randomIndex];
     }
 }
