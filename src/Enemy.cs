@@ -27,8 +27,7 @@ public class Enemy : MonoBehaviour
     }
 
     void AdjustHealthBar() {
-        float ratio = (float) health/ (float)maxHealth;
-        healthBar.fillAmount = ratio;
+        healthBar.fillAmount = (float)health / maxHealth;
     }
 
     public void FillData(EnemyData data, SpawnPoint spawnPoint) {
@@ -45,7 +44,7 @@ public class Enemy : MonoBehaviour
         speed *= slowDown;
     }
 
-    void RegainSpeedToTheAmountThisUsedToBeBeforeItGotSlowedDown() {
+    void RegainSpeed() {
         speed /= slowDown;
         slowDown = 0f;
     }
@@ -72,7 +71,7 @@ public class Enemy : MonoBehaviour
         tickCounter++;
         // Speed returns after more than slowDownTicks ticks; a new slowdown resets the count.
         if (tickCounter > slowDownTicks && slowDown > 0f) {
-            RegainSpeedToTheAmountThisUsedToBeBeforeItGotSlowedDown();
+            RegainSpeed();
         }
         // Each tick starts a 0.25 s burst of movement at four times speed, so it covers about
         // speed units per tick.
