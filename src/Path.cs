@@ -9,13 +9,13 @@ public class Path : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        float val = 0f;
+        float distance = 0f;
         // Distances are summed from the end backwards, so after Reverse entry i is the remaining
         // length from point i to the end; e.g. 3 points 2 units apart give [4, 2, 0].
-        distances.Add(val);
+        distances.Add(distance);
         for (int i = pathPoints.Count - 1; i > 0; i--) {
-            val += Vector3.Distance(pathPoints[i].transform.position, pathPoints[i - 1].transform.position);
-            distances.Add(val);
+            distance += Vector3.Distance(pathPoints[i].transform.position, pathPoints[i - 1].transform.position);
+            distances.Add(distance);
         }
         distances.Reverse();
     }
